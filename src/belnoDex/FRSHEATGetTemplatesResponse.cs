@@ -1,0 +1,46 @@
+namespace WelneLia.belnoDex {
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.0.30319.34209")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="SaaS.Services")]
+    public partial class FRSHEATGetTemplatesResponse {
+        
+        private string statusField;
+        
+        private string exceptionReasonField;
+        
+        private FRSHEATServiceReqTemplateListItem[] srtListField;
+        
+        /// <remarks/>
+        public string status {
+            get {
+                return this.statusField;
+            }
+            set {
+                this.statusField = value;
+            }
+        }
+        
+        /// <remarks/>
+        public string exceptionReason {
+            get {
+                return this.exceptionReasonField;
+            }
+            set {
+                this.exceptionReasonField = value;
+            }
+        }
+
+        /// <remarks/>
+        public FRSHEATServiceReqTemplateListItem[] srtList {
+            get {
+                return this.srtListField;
+            }
+            set {
+                this.srtListField = value;
+            }
+        }
+    }
+}
