@@ -119,11 +119,10 @@ namespace WelneLia
                 }
                 else
                 {
-                    // The FTP check comes first here, so when both lists are empty only the
-                    // connection label is set.
+                    // Both lists are empty here, so both empty-list labels are shown.
                     if (appConfigStngs.FTP == null || appConfigStngs.FTP.Count() < 1)
                         lblEmtyFtpGrdMsg.Visibility = Visibility.Visible;
-                    else if (appConfigStngs.Profile == null && appConfigStngs.Profile.Count() < 1)
+                    if (appConfigStngs.Profile == null || appConfigStngs.Profile.Count() < 1)
                         lblEmtyProfGrdMsg.Visibility = Visibility.Visible;
                 }
             }

@@ -1,0 +1,34 @@
+namespace WelneLia.belnoDex {
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.0.30319.34209")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="SaaS.Services")]
+    public partial class FRSHEATIntegrationScheduleNowResponse {
+        
+        private string statusField;
+        
+        private string exceptionReasonField;
+        
+        /// <remarks/>
+        public string status {
+            get {
+                return this.statusField;
+            }
+            set {
+                this.statusField = value;
+            }
+        }
+        
+        /// <remarks/>
+        public string exceptionReason {
+            get {
+                return this.exceptionReasonField;
+            }
+            set {
+                this.exceptionReasonField = value;
+            }
+        }
+    }
+}

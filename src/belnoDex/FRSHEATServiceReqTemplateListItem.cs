@@ -1,0 +1,10 @@
+namespace WelneLia.belnoDex {
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.0.30319.34209")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="SaaS.Services")]
+    public partial class FRSHEATServiceReqTemplateListItem {
+    }
+}

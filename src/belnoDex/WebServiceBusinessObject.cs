@@ -1,0 +1,22 @@
+namespace WelneLia.belnoDex {
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.0.30319.34209")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="SaaS.Services")]
+    public partial class WebServiceBusinessObject {
+        
+        private WebServiceFieldValue[] fieldValuesField;
+        
+        /// <remarks/>
+        public WebServiceFieldValue[] FieldValues {
+            get {
+                return this.fieldValuesField;
+            }
+            set {
+                this.fieldValuesField = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,83 @@
+#!/usr/bin/env bash
+# Installs what is missing (Mono, the FTP and SSH servers), builds everything, starts the loopback
+# FTP and SFTP servers that the connection tests use, runs the tests and stops the servers.
+set -euo pipefail
+cd "$(dirname "$0")"
+export MONO_IOMAP=all
+
+need=()
+command -v mono >/dev/null || need+=(mono-complete)
+/usr/bin/python3 -c 'import pyftpdlib' 2>/dev/null || need+=(python3-pyftpdlib)
+[ -x /usr/sbin/sshd ] || need+=(openssh-server)
+command -v openssl >/dev/null || need+=(openssl)
+if [ ${#need[@]} -gt 0 ]; then
+  apt-get update -qq
+  DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${need[@]}" >/dev/null
+fi
+
+dotnet build tests/WelneLia.Tests
+
+run=$(mktemp -d)
+chmod 755 "$run"
+user=welnelia_test
+# A free port below 32768: the program keeps a port in a short.
+free_port() {
+  /usr/bin/python3 -c '
+import random, socket
+while True:
+    port = random.randint(20000, 32000)
+    try:
+        socket.create_server(("127.0.0.1", port)).close()
+        print(port)
+        break
+    except OSError:
+        pass'
+}
+stop() {
+  kill $(jobs -p) 2>/dev/null || true
+  wait 2>/dev/null || true
+  userdel -r "$user" 2>/dev/null || true
+  rm -rf "$run"
+}
+trap stop EXIT
+
+export WELNELIA_TEST_USER=$user
+WELNELIA_TEST_PASSWORD=$(head -c 12 /dev/urandom | base64 | tr -d '/+=')
+export WELNELIA_TEST_PASSWORD
+export WELNELIA_FTP_PORT=$(free_port) WELNELIA_SFTP_PORT=$(free_port) WELNELIA_HTTPS_PORT=$(free_port)
+
+# FTP: one user whose folder holds "upload".
+mkdir -p "$run/ftp/upload"
+/usr/bin/python3 -m pyftpdlib -i 127.0.0.1 -p "$WELNELIA_FTP_PORT" -d "$run/ftp" \
+  -u "$user" -P "$WELNELIA_TEST_PASSWORD" >"$run/ftp.log" 2>&1 &
+
+# SFTP: sshd on loopback with a user made for this run, whose home holds "upload".
+userdel -r "$user" 2>/dev/null || true
+useradd -m -d "$run/home" "$user"
+echo "$user:$WELNELIA_TEST_PASSWORD" | chpasswd
+mkdir -p "$run/home/upload" /run/sshd
+ssh-keygen -q -t ed25519 -N '' -f "$run/host_key"
+cat >"$run/sshd_config" <<CONF
+ListenAddress 127.0.0.1:$WELNELIA_SFTP_PORT
+HostKey $run/host_key
+PidFile $run/sshd.pid
+PasswordAuthentication yes
+UsePAM no
+AllowUsers $user
+Subsystem sftp internal-sftp
+CONF
+/usr/sbin/sshd -D -f "$run/sshd_config" -E "$run/sshd.log" &
+
+# HTTPS: the tests' HttpListener takes the certificate that Mono looks up for its port.
+export XDG_CONFIG_HOME=$run/config
+certs=$XDG_CONFIG_HOME/.mono/httplistener
+mkdir -p "$certs"
+openssl req -x509 -newkey rsa:2048 -nodes -days 1 -subj /CN=127.0.0.1 -keyout "$run/https.key" -out "$run/https.pem" 2>/dev/null
+openssl x509 -in "$run/https.pem" -outform DER -out "$certs/$WELNELIA_HTTPS_PORT.cer"
+openssl rsa -in "$run/https.key" -outform PVK -pvk-none -out "$certs/$WELNELIA_HTTPS_PORT.pvk" 2>/dev/null
+
+for port in "$WELNELIA_FTP_PORT" "$WELNELIA_SFTP_PORT"; do
+  for _ in $(seq 50); do (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null && break; sleep 0.2; done
+done
+
+dotnet test tests/WelneLia.Tests --no-build
