@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Installs what is missing (Mono, the FTP and SSH servers), builds everything, starts the loopback
-# FTP and SFTP servers that the connection tests use, runs the tests and stops the servers.
+# FTP, SFTP and HTTPS servers that the connection tests use, runs the tests and stops the servers.
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
@@ -20,18 +20,20 @@ dotnet build tests/WelneLia.Tests
 run=$(mktemp -d)
 chmod 755 "$run"
 user=welnelia_test
-# A free port below 32768: the program keeps a port in a short.
-free_port() {
+# Three different free ports below 32768: the program keeps a port in a short.
+free_ports() {
   /usr/bin/python3 -c '
 import random, socket
-while True:
+ports = []
+while len(ports) < 3:
     port = random.randint(20000, 32000)
     try:
         socket.create_server(("127.0.0.1", port)).close()
-        print(port)
-        break
     except OSError:
-        pass'
+        continue
+    if port not in ports:
+        ports.append(port)
+print(*ports)'
 }
 stop() {
   kill $(jobs -p) 2>/dev/null || true
@@ -44,7 +46,8 @@ trap stop EXIT
 export WELNELIA_TEST_USER=$user
 WELNELIA_TEST_PASSWORD=$(head -c 12 /dev/urandom | base64 | tr -d '/+=')
 export WELNELIA_TEST_PASSWORD
-export WELNELIA_FTP_PORT=$(free_port) WELNELIA_SFTP_PORT=$(free_port) WELNELIA_HTTPS_PORT=$(free_port)
+read -r WELNELIA_FTP_PORT WELNELIA_SFTP_PORT WELNELIA_HTTPS_PORT < <(free_ports)
+export WELNELIA_FTP_PORT WELNELIA_SFTP_PORT WELNELIA_HTTPS_PORT
 
 # FTP: one user whose folder holds "upload".
 mkdir -p "$run/ftp/upload"
@@ -68,15 +71,36 @@ Subsystem sftp internal-sftp
 CONF
 /usr/sbin/sshd -D -f "$run/sshd_config" -E "$run/sshd.log" &
 
-# HTTPS: the tests' HttpListener takes the certificate that Mono looks up for its port.
-export XDG_CONFIG_HOME=$run/config
-certs=$XDG_CONFIG_HOME/.mono/httplistener
-mkdir -p "$certs"
+# HTTPS: a web server with basic authentication and a self-signed certificate, serving a folder
+# that holds "files".
+mkdir -p "$run/web/files"
 openssl req -x509 -newkey rsa:2048 -nodes -days 1 -subj /CN=127.0.0.1 -keyout "$run/https.key" -out "$run/https.pem" 2>/dev/null
-openssl x509 -in "$run/https.pem" -outform DER -out "$certs/$WELNELIA_HTTPS_PORT.cer"
-openssl rsa -in "$run/https.key" -outform PVK -pvk-none -out "$certs/$WELNELIA_HTTPS_PORT.pvk" 2>/dev/null
+export WELNELIA_HTTPS_CERT=$run/https.cer
+openssl x509 -in "$run/https.pem" -outform DER -out "$WELNELIA_HTTPS_CERT"
+cat >"$run/https.py" <<'PY'
+import base64, http.server, os, ssl, sys
+port, cert, key, root = int(sys.argv[1]), sys.argv[2], sys.argv[3], sys.argv[4]
+login = base64.b64encode((os.environ["WELNELIA_TEST_USER"] + ":" + os.environ["WELNELIA_TEST_PASSWORD"]).encode()).decode()
+class Handler(http.server.BaseHTTPRequestHandler):
+    def do_GET(self):
+        if self.headers.get("Authorization") != "Basic " + login:
+            self.send_response(401)
+            self.send_header("WWW-Authenticate", 'Basic realm="files"')
+        else:
+            self.send_response(200 if os.path.isdir(root + self.path) else 404)
+        self.send_header("Content-Length", "0")
+        self.end_headers()
+    def log_message(self, *args):
+        pass
+server = http.server.ThreadingHTTPServer(("127.0.0.1", port), Handler)
+context = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
+context.load_cert_chain(cert, key)
+server.socket = context.wrap_socket(server.socket, server_side=True)
+server.serve_forever()
+PY
+/usr/bin/python3 "$run/https.py" "$WELNELIA_HTTPS_PORT" "$run/https.pem" "$run/https.key" "$run/web" >"$run/https.log" 2>&1 &
 
-for port in "$WELNELIA_FTP_PORT" "$WELNELIA_SFTP_PORT"; do
+for port in "$WELNELIA_FTP_PORT" "$WELNELIA_SFTP_PORT" "$WELNELIA_HTTPS_PORT"; do
   for _ in $(seq 50); do (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null && break; sleep 0.2; done
 done
 
