@@ -62,7 +62,7 @@ namespace WelneLia.Tests
         }
 
         [Fact]
-        public void AFoldersFileLogIsWrittenHiddenAndReadBack()
+        public void AFoldersFileLogIsWrittenAndReadBack()
         {
             string folder = Directory.CreateDirectory(HeatApplicationFolder.Value() + "Watched" + Guid.NewGuid().ToString("N")).FullName;
             var log = new HiddenFTPList { FileDetails = new List<FileDetails> { new FileDetails { FTPName = "Files", FileName = "a.csv", ModifiedDate = "2026-12-01 10:00", Size = "120" } } };

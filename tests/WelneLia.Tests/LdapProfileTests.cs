@@ -46,7 +46,7 @@ namespace WelneLia.Tests
         public void AFileThatIsNotAProfileReadsAsNull()
         {
             string name = "Broken" + Guid.NewGuid().ToString("N") + ".txt";
-            new FileHelper().writeConfig(Profile("Any"));
+            Directory.CreateDirectory(HeatApplicationFolder.Value() + "Config\\LDAP");
             File.WriteAllText(HeatApplicationFolder.Value() + "Config\\LDAP\\" + name, "[not json");
 
             Assert.Null(new FileHelper().getConfig(name));

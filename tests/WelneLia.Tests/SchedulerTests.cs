@@ -18,8 +18,7 @@ namespace WelneLia.Tests
         {
             string profile = "Daily" + Guid.NewGuid().ToString("N");
             DateTime past = DateTime.Today.AddDays(-3).AddHours(21).AddMinutes(30);
-            DateTime future = DateTime.Now.AddDays(2);
-            future = future.Date.AddHours(future.Hour);
+            DateTime future = DateTime.Today.AddDays(2).AddHours(9);
 
             Assert.True(new HEATTaskScheduler().CreateTask(profile, past));
             DateTime next = Assert.Single(Tasks(profile)).NextRunTime;
