@@ -425,6 +425,17 @@ namespace WelneLia
                 btnPrev.IsEnabled = false;
                 btnCancel.IsEnabled = false;
 
+                string iniFileName = Settings.LDAPSettingName + ".txt";
+                string iniFilePath = string.Format(@"{0}\Config\LDAP\{1}", HeatApplicationFolder.Value(), iniFileName);
+
+                // rootr is reloaded before saving, as in btnOk_Click, so that going back after Run
+                // Now keeps the saved draft flag and run timestamps.
+                if (File.Exists(iniFilePath))
+                {
+                    FileHelper fileHelper = new FileHelper();
+                    rootr = fileHelper.getConfig(iniFileName);
+                }
+
                 //Write to respective ini file before going to next page
                 WriteToConfigFile("Prev");
 

@@ -228,7 +228,7 @@ namespace WelneLia
                 // choice.
                 if (cmbAfterComp.Text.Trim() == "Select" || string.IsNullOrEmpty(cmbAfterComp.Text.Trim()))
                 {
-                    errstr = Helpers.HeatResource.GetValue("MGN_PRO_COMPLETION_ERR") + "\n" + errstr; cmbFTP.Focus();
+                    errstr = Helpers.HeatResource.GetValue("MGN_PRO_COMPLETION_ERR") + "\n" + errstr; cmbAfterComp.Focus();
                 }
                 else if (cmbAfterComp.SelectedValue.ToString() == "AF")
                 {

@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace WelneLia.UserControls
 {
@@ -27,6 +28,16 @@ namespace WelneLia.UserControls
         public string Text
         {
             get { return ItemsSource == null ? string.Empty : ItemsSource.ToString(); }
+        }
+
+        /// <summary>
+        /// A UserControl takes no focus of its own, so Focus() on this control hands it to the
+        /// drop-down.
+        /// </summary>
+        protected override void OnGotKeyboardFocus(KeyboardFocusChangedEventArgs e)
+        {
+            base.OnGotKeyboardFocus(e);
+            if (e.NewFocus == this) cmbNodes.Focus();
         }
 
         private void cmbNodes_DropDownClosed(object sender, EventArgs e)
