@@ -28,8 +28,10 @@ namespace WelneLia.Helpers
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // The cause, such as an unreachable server, is kept in the error log.
+                LogWriterHelper.WriteLog(Logging.GetErrorLogPath(), ex);
                 return false;
             }
         }
@@ -57,9 +59,9 @@ namespace WelneLia.Helpers
                 else
                     return null;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                LogWriterHelper.WriteLog(Logging.GetErrorLogPath(), ex);
                 return null;
             }
         }
@@ -93,8 +95,10 @@ namespace WelneLia.Helpers
                         
                         KeyValuePair roleId = new KeyValuePair();
 
-                        roleId.Value = rolen[i][0].FieldValues[8].Value.ToString();
-                        roleId.Text = rolen[i][0].FieldValues[9].Value.ToString();
+                        // Fields are found by name, as for the integration names below, so their
+                        // order in the record does not matter.
+                        roleId.Value = rolen[i][0].FieldValues.First(x => x.Name == "Name").Value.ToString();
+                        roleId.Text = rolen[i][0].FieldValues.First(x => x.Name == "DisplayName").Value.ToString();
 
                         roleList.Add(roleId);
 
@@ -106,9 +110,9 @@ namespace WelneLia.Helpers
                 else
                     return null;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                LogWriterHelper.WriteLog(Logging.GetErrorLogPath(), ex);
                 return null;
             }
         }

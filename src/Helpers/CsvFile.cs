@@ -71,13 +71,15 @@ namespace WelneLia.Helpers
             int pos = 0;
             int rows = 0;
 
-            while (pos < row.LineText.Length)
+            // The loop ends when no comma follows a value. A comma at the end of the line brings
+            // one more pass, which reads the empty last field.
+            while (pos <= row.LineText.Length)
             {
 
                 string value;
 
                 // Special handling for quoted field
-                if (row.LineText[pos] == '"')
+                if (pos < row.LineText.Length && row.LineText[pos] == '"')
                 {
                     // Skip initial quote
                     pos++;
@@ -126,6 +128,8 @@ namespace WelneLia.Helpers
                     pos++;
                 if (pos < row.LineText.Length)
                     pos++;
+                else
+                    break;
             }
             // Delete any unused items
             while (row.Count > rows)

@@ -57,6 +57,12 @@ namespace WelneLia.Helpers
                     }
                     UpdateConfig();
                 }
+                // A profile that could not be read, or a search that failed, is a failure and not
+                // a run with no change.
+                if (!this.Status)
+                {
+                    return 0;
+                }
                     if (this.newlyCreatedRecords == 0 && this.newlyDeltedRecords == 0)
                 {
                     return 2;
@@ -232,15 +238,18 @@ namespace WelneLia.Helpers
                     {
                         if (isGetDiff == true) //if it is first sync from LDAP, not need to get in deleted directory
                         {
-                            var deLdap = new DirectoryEntry("LDAP://" + server, userName, password);
-                            var searchLdapDeleted = new DirectorySearcher(deLdap);
+                            // The collection keeps its own copy of the search root, so the entry
+                            // and the searcher are released here; ExportToCSV releases the collection.
+                            using (var deLdap = new DirectoryEntry("LDAP://" + server, userName, password))
+                            using (var searchLdapDeleted = new DirectorySearcher(deLdap))
+                            {
+                                string filterLdapDeleted = "(&" + ConfigurationManager.AppSettings["LDAPFilter"].ToString() + "(isDeleted=TRUE)" + "(whenChanged>=" + whenChanged + ".0Z))";
+                                searchLdapDeleted.PageSize = 10000;
+                                searchLdapDeleted.Tombstone = true;
+                                searchLdapDeleted.Filter = filterLdapDeleted;
 
-                            string filterLdapDeleted = "(&" + ConfigurationManager.AppSettings["LDAPFilter"].ToString() + "(isDeleted=TRUE)" + "(whenChanged>=" + whenChanged + ".0Z))";
-                            searchLdapDeleted.PageSize = 10000;
-                            searchLdapDeleted.Tombstone = true;
-                            searchLdapDeleted.Filter = filterLdapDeleted;
-
-                            lstsearch.Add(searchLdapDeleted.FindAll()); //loop
+                                lstsearch.Add(searchLdapDeleted.FindAll()); //loop
+                            }
                         }
                     }
                     else
@@ -252,18 +261,19 @@ namespace WelneLia.Helpers
                         var strNodes = startNodes.Split(new[] { ";" }, StringSplitOptions.None); //we can have more than 1 start nodes
                         foreach (var strNode in strNodes)
                         {
-                            var deLdap = new DirectoryEntry("LDAP://" + server + (string.IsNullOrWhiteSpace(strNode) ? string.Empty : ("/" + strNode)), userName, password);
-                            var searchLdap = new DirectorySearcher(deLdap);
-
-                            string filterLdap = "(&" + ConfigurationManager.AppSettings["LDAPFilter"].ToString() + ")";
-                            if (this.isGetDiff == true)
+                            using (var deLdap = new DirectoryEntry("LDAP://" + server + (string.IsNullOrWhiteSpace(strNode) ? string.Empty : ("/" + strNode)), userName, password))
+                            using (var searchLdap = new DirectorySearcher(deLdap))
                             {
-                                filterLdap = "(&" + ConfigurationManager.AppSettings["LDAPFilter"].ToString() + "(whenChanged>=" + whenChanged + ".0Z))";
-                            }
-                            searchLdap.PageSize = 1000;
-                            searchLdap.Filter = filterLdap;
+                                string filterLdap = "(&" + ConfigurationManager.AppSettings["LDAPFilter"].ToString() + ")";
+                                if (this.isGetDiff == true)
+                                {
+                                    filterLdap = "(&" + ConfigurationManager.AppSettings["LDAPFilter"].ToString() + "(whenChanged>=" + whenChanged + ".0Z))";
+                                }
+                                searchLdap.PageSize = 1000;
+                                searchLdap.Filter = filterLdap;
 
-                            lstsearch.Add(searchLdap.FindAll()); //loop
+                                lstsearch.Add(searchLdap.FindAll()); //loop
+                            }
                         }
                     }
                 }
@@ -280,6 +290,11 @@ namespace WelneLia.Helpers
             }
             return lstsearch;
         }
+        /// <summary>
+        /// Fields are joined with the ASCII unit separator and records with the record separator,
+        /// which directory text does not hold, so a value with a caret or a pipe stays one field.
+        /// ExportToCSV splits them again.
+        /// </summary>
         private string GenerateSearchResultsToSring(SearchResultCollection searchResults, string type)
         {
             var sb = new StringBuilder();
@@ -308,12 +323,12 @@ namespace WelneLia.Helpers
                                     break; //consider the null value has issues
                                 }
                             }
-                            sbResult.Append((isFirstRecord ? string.Empty : "^") + str);
+                            sbResult.Append((isFirstRecord ? string.Empty : "\u001F") + str);
                             isFirstRecord = false;
                         }
                         if (isUsingUPNCWhoName)
                         {
-                            sb.Append(sbResult.ToString() + "|");
+                            sb.Append(sbResult.ToString() + "\u001E");
                         }
                     }
                 }
@@ -333,14 +348,20 @@ namespace WelneLia.Helpers
                 foreach (SearchResultCollection searchResults in searchResultsList)
                 {
                     results = results + GenerateSearchResultsToSring(searchResults, type);
+                    searchResults.Dispose();
                 }                
+                // After a failed search or read the results are incomplete, so no file is written.
+                if (!this.Status)
+                {
+                    return;
+                }
 
                 if (!string.IsNullOrWhiteSpace(results))
                 {
                     // Generating csv header
                     StringBuilder sb = new StringBuilder();
-                    fieldMappings.ForEach(x => { sb.Append((string.IsNullOrWhiteSpace(sb.ToString()) ? string.Empty : "^") + x.GridObjectField); });
-                    sb.Append("|");
+                    fieldMappings.ForEach(x => { sb.Append((string.IsNullOrWhiteSpace(sb.ToString()) ? string.Empty : "\u001F") + x.GridObjectField); });
+                    sb.Append("\u001E");
                     results = sb.ToString() + results;
 
                     var dataFolder = HeatApplicationFolder.Value();
@@ -360,11 +381,11 @@ namespace WelneLia.Helpers
                     //Exporting to CSV.
                     using (var writer = new CsvFileWriter(resultFile))
                     {
-                        var lines = results.Split('|');
+                        var lines = results.Split('\u001E');
 
                         for (var i = 0; i < lines.Length-1; i++)
                         {
-                            var rows = lines[i].Split('^');
+                            var rows = lines[i].Split('\u001F');
                             var row = new CsvRow();
                             for (var f = 0; f < rows.Length; f++)
                             {

@@ -48,7 +48,9 @@ namespace WelneLia.Helpers
                 objTaskDef.Principal.RunLevel = _TASK_RUNLEVEL.TASK_RUNLEVEL_HIGHEST;
                 objTaskDef.Principal.LogonType = _TASK_LOGON_TYPE.TASK_LOGON_SERVICE_ACCOUNT;
                 objTaskDef.Principal.UserId = @"SYSTEM";
-                _TASK_LOGON_TYPE Type = _TASK_LOGON_TYPE.TASK_LOGON_S4U;
+                // The logon type given at registration must match the principal's, or SYSTEM is
+                // registered as an S4U account.
+                _TASK_LOGON_TYPE Type = _TASK_LOGON_TYPE.TASK_LOGON_SERVICE_ACCOUNT;
                 // Create-or-update replaces an existing task with the same name, so rescheduling a
                 // profile keeps a single task.
                 objTaskFolder.RegisterTaskDefinition(SettingName + "_Task", objTaskDef, (int)_TASK_CREATION.TASK_CREATE_OR_UPDATE, null, null, Type, "");
@@ -74,8 +76,9 @@ namespace WelneLia.Helpers
                 objTaskDef = objScheduler.NewTask(0);
                 objTaskDef.RegistrationInfo.Author = ConfigurationManager.AppSettings["SchedulerAuthor"];
                 objTaskDef.RegistrationInfo.Description = SettingName + "_Task";
-                // DateTime.Today has a midnight time, so this always ends in T00:00:00.
-                objTaskDef.RegistrationInfo.Date = DateTime.Today.ToString("yyyy-MM-ddTHH:mm:ss");
+                // DateTime.Today has a midnight time, so this always ends in T00:00:00. The
+                // separators are quoted, as in SetTriggerInfo, so the culture cannot change them.
+                objTaskDef.RegistrationInfo.Date = DateTime.Today.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss");
                 objTaskDef.Settings.Priority = 7;
                 objTaskDef.Settings.Enabled = true;
                 objTaskDef.Settings.Hidden = false;

@@ -87,13 +87,18 @@ namespace WelneLia.Helpers
             }
         }
 
+        /// <summary>
+        /// True while another process holds the file in a way that stops an append. The file is
+        /// opened with the access and sharing that File.AppendText uses, so a reader that lets
+        /// others write, such as a log viewer, does not count as a lock.
+        /// </summary>
         public static bool IsFileLocked(string filename)
         {
             bool Locked = false;
             try
             {
-                FileStream fs = File.Open(filename, FileMode.OpenOrCreate, FileAccess.ReadWrite,
-                    FileShare.None);
+                FileStream fs = File.Open(filename, FileMode.OpenOrCreate, FileAccess.Write,
+                    FileShare.Read);
                 fs.Close();
             }
             catch (DirectoryNotFoundException)

@@ -23,7 +23,7 @@ namespace WelneLia.Tests
                 Assert.True(reader.ReadRow(read));
                 Assert.False(reader.ReadRow(new CsvRow()));
             }
-            Assert.Equal(new[] { "CN=Doe\\, Jane", "say \"hi\"", "plain" }, read.ToArray());
+            Assert.Equal(new[] { "CN=Doe\\, Jane", "say \"hi\"", "plain", "" }, read.ToArray());
         }
     }
 }

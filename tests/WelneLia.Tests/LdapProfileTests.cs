@@ -53,13 +53,13 @@ namespace WelneLia.Tests
         }
 
         [Fact]
-        public void ExportingAMissingProfileLogsItAndWritesNothing()
+        public void ExportingAMissingProfileFailsLogsItAndWritesNothing()
         {
             string name = "Missing" + Guid.NewGuid().ToString("N");
 
             int result = new ExportLDAP().ExportToCSV(name);
 
-            Assert.Equal(2, result);
+            Assert.Equal(0, result);
             Assert.Contains("Profile " + name + " was not found.", Log(Logging.GetErrorLogPath()));
             Assert.False(Directory.Exists(HeatApplicationFolder.Value() + "Data") && Directory.GetFiles(HeatApplicationFolder.Value() + "Data", name + "*").Length > 0);
         }
