@@ -20,7 +20,7 @@ dotnet build tests/WelneLia.Tests
 run=$(mktemp -d)
 chmod 755 "$run"
 user=welnelia_test
-# Three different free ports below 32768: the program keeps a port in a short.
+# Three different free ports.
 free_ports() {
   /usr/bin/python3 -c '
 import random, socket

@@ -30,8 +30,10 @@ namespace WelneLia
             }
             catch (Exception ex)
             {
-                // Startup errors from either branch are logged and not rethrown.
+                // Startup errors from either branch are logged and not rethrown. No window is open
+                // then, so the application shuts down instead of running unseen.
                 LogWriterHelper.WriteLog(Logging.GetErrorLogPath(), ex);
+                Application.Current.Shutdown();
             }
         }
     }

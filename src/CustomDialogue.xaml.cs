@@ -195,6 +195,10 @@ namespace WelneLia
         /// </summary>
         private void DialogueBuiltVisiablity()
         {
+            // A close without a button leaves BoxResult null, which maps to OK, and not the
+            // answer from an earlier call on this instance.
+            BoxResult = null;
+
             //Set Title, Message
             lblTitle.Content = BoxTitle;
             lblCDMessage.Text = BoxMessage;

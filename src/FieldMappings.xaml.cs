@@ -89,13 +89,14 @@ namespace WelneLia
                 // The attribute list comes from the one sample entry only. An attribute that is
                 // not set on that entry never appears in the LDAP combo.
                 string strLDAP = "LDAP://" + Settings.LDAPServer + "/" + Settings.LDAPSampleNode;
-                    DirectoryEntry entry = new DirectoryEntry(strLDAP, Settings.LDAPUserName, Settings.LDAPPassword, AuthenticationTypes.Secure);
-
+                using (DirectoryEntry entry = new DirectoryEntry(strLDAP, Settings.LDAPUserName, Settings.LDAPPassword, AuthenticationTypes.Secure))
+                {
                     System.DirectoryServices.PropertyCollection collection = entry.Properties;
                     foreach (string value in collection.PropertyNames)
                     {
                         ldapFields.Add(value);
                     }
+                }
                 // Orders the List
                 List<string> orderedLDAPFieldList = ldapFields.OrderBy(o => o).ToList();
                 // This is appended after sorting, so it is always the last item.
@@ -264,10 +265,9 @@ namespace WelneLia
                 {
                     string ldapValue = cmbLdapField.Text;
 
-                    // A row counts as existing when its Heat Field contains the typed text. So a
-                    // name that is part of an existing one is refused too, as in "Name" against
-                    // "FirstName".
-                    var found = dt.AsEnumerable().Where(r => r.Field<string>("Heat Field").Contains(cmbHeatField.Text));
+                    // A row counts as existing when its Heat Field is the chosen field, so "Name"
+                    // can still be mapped beside "FirstName".
+                    var found = dt.AsEnumerable().Where(r => r.Field<string>("Heat Field") == cmbHeatField.Text);
 
                     //Check if record is existing based on the grdLdapMappings and gridHeatField text field
                     if (found.Count() == 0)
@@ -354,8 +354,11 @@ namespace WelneLia
                     rootr = fileHelper.getConfig(iniFileName);
                 }
 
-                //Save first
-                WriteToConfigFile("Ok");
+                //Save first; a failed save has been reported, and nothing is run.
+                if (!WriteToConfigFile("Ok"))
+                {
+                    return;
+                }
 
                 // From here on the profile exists on disk. Later saves in this window are logged
                 // as updates, not as creation.
@@ -437,7 +440,15 @@ namespace WelneLia
                 }
 
                 //Write to respective ini file before going to next page
-                WriteToConfigFile("Prev");
+                if (!WriteToConfigFile("Prev"))
+                {
+                    // The save failed and was reported, so this page stays open as it was.
+                    ShowProfilePage = true;
+                    btnOk.IsEnabled = true;
+                    btnPrev.IsEnabled = true;
+                    btnCancel.IsEnabled = true;
+                    return;
+                }
 
                 //Goto RootNodeSelection Page
                 RootNodeSelection rootNode = new RootNodeSelection();
@@ -479,7 +490,12 @@ namespace WelneLia
                 }
 
                 //Write to respective ini file before going to first page
-                WriteToConfigFile("Ok");
+                if (!WriteToConfigFile("Ok"))
+                {
+                    // The save failed and was reported; the finally block enables the buttons.
+                    ShowProfilePage = true;
+                    return;
+                }
 
                 // When the checkbox is in its null state, the task is neither created nor deleted.
                 // If no time is chosen, reading Value throws, and the outer catch only logs it.
@@ -523,7 +539,11 @@ namespace WelneLia
             }
         }
 
-        private void WriteToConfigFile(string operation)
+        /// <summary>
+        /// Returns false, after showing the error, when the profile could not be written, so the
+        /// caller keeps the window open instead of going on as if it were saved.
+        /// </summary>
+        private bool WriteToConfigFile(string operation)
         {
             try
             {
@@ -625,10 +645,14 @@ namespace WelneLia
                 //Write front page settings to ini file
                 FileHelper fileHelper = new FileHelper();
                 fileHelper.writeConfig(root);
+                return true;
             }
             catch (Exception ex)
             {
                 LogWriterHelper.WriteLog(Logging.GetErrorLogPath(), ex);
+                Mouse.OverrideCursor = null;
+                CDBox.Show(HeatResource.GetValue("HEAT_SAVE_ERR"), HeatResource.GetValue("HEAT_ERROR"), CustomDialogue.CDMessageBoxButtons.OK, CustomDialogue.CDMessageBoxIcon.Error);
+                return false;
             }
         }
 

@@ -115,7 +115,7 @@ namespace WelneLia
                         btnCancel.IsEnabled = false;
 
                         //Api URL
-                        string ApiURL = txtUrl.Text + ConfigurationManager.AppSettings["HEATServiceExt"].ToString();
+                        string ApiURL = serverAddress + ConfigurationManager.AppSettings["HEATServiceExt"].ToString();
 
                         //Call to the method with the credentials input
                         bool validatedUser = accessApi.LoginCheck(ApiURL, txtUserName.Text, txtPassword.Password, tenant);
@@ -184,9 +184,15 @@ namespace WelneLia
             }
             catch (Exception ex)
             {
-                // Failures are only logged and no dialog is shown, so the user sees the window
-                // stay open with the buttons in whatever state they were left.
+                // The window stays open with its buttons usable, and the failure is shown.
                 LogWriterHelper.WriteLog(Logging.GetErrorLogPath(), ex);
+                btnNext.IsEnabled = true;
+                btnCancel.IsEnabled = true;
+                Mouse.OverrideCursor = null;
+                CDBox.Show(HeatResource.GetValue("LOGIN_INVALID_ERR"),
+                                       HeatResource.GetValue("HEAT_ERROR"),
+                                       CustomDialogue.CDMessageBoxButtons.OK,
+                                       CustomDialogue.CDMessageBoxIcon.Error);
             }
             finally
             {

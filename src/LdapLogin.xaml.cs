@@ -237,10 +237,12 @@ namespace WelneLia
         {
             try
             {
-                // Cleared before validation, so even if validation fails, a later close by the
-                // window button does not ask for confirmation.
+                // Cleared before validation, so the close that follows a successful check does
+                // not ask for confirmation.
                 ShowProfilePage = false;
                 ValidateAndWrite();
+                // The window is still open only when a check failed, so closing it asks again.
+                ShowProfilePage = true;
             }
             catch (Exception ex)
             {
@@ -410,18 +412,19 @@ namespace WelneLia
         {
             try
             {
-                // Cleared at once, so any failure dialog shown below does not leave the exit
-                // prompt armed.
+                // Cleared at once; btnNext_Click sets it again when the window stays open.
                 ShowProfilePage = false;
                 Mouse.OverrideCursor = Cursors.Wait;
                 // A bind failure throws and goes to the catch below; the returned value itself is
                 // never used.
                 bool value = TestConnection();
                 string ldapString = "LDAP://" + txtServer.Text.Trim() + "/" + txtDomain.Text.Trim();
-                DirectoryEntry ldapConnection = new DirectoryEntry(ldapString, txtLDAPUserName.Text, txtLDAPPassword.Password, AuthenticationTypes.Secure);
-                DirectorySearcher ds = new DirectorySearcher(ldapConnection);
-                ds.Filter = "(objectClass=*)";
-                ds.FindAll();
+                using (DirectoryEntry ldapConnection = new DirectoryEntry(ldapString, txtLDAPUserName.Text, txtLDAPPassword.Password, AuthenticationTypes.Secure))
+                using (DirectorySearcher ds = new DirectorySearcher(ldapConnection))
+                {
+                    ds.Filter = "(objectClass=*)";
+                    ds.FindAll().Dispose();
+                }
                 return true;
             }
             catch (Exception ex)
@@ -457,12 +460,14 @@ namespace WelneLia
         private bool TestConnection()
         {
             //Connects to the LDAP Server with the given credentials
-            LdapConnection lc = new LdapConnection(txtServer.Text);
-            NetworkCredential nc = new NetworkCredential(txtLDAPUserName.Text, txtLDAPPassword.Password);
-            lc.Credential = nc;
-            // Throws on an unreachable server or rejected credentials, so the method either
-            // returns true or throws.
-            lc.Bind();
+            using (LdapConnection lc = new LdapConnection(txtServer.Text))
+            {
+                NetworkCredential nc = new NetworkCredential(txtLDAPUserName.Text, txtLDAPPassword.Password);
+                lc.Credential = nc;
+                // Throws on an unreachable server or rejected credentials, so the method either
+                // returns true or throws.
+                lc.Bind();
+            }
             return true;
         }
 

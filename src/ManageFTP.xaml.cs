@@ -130,14 +130,14 @@ namespace WelneLia
 
 
 
-            // An empty port is only an error for types with a non-empty Value. The else branch
-            // still requires the text to parse as an int.
+            // A port is checked only for types with a non-empty Value: it must be given and parse
+            // as an int. A network share has no port row.
             if (string.IsNullOrEmpty(txtPort.Text.Trim()) && !string.IsNullOrWhiteSpace(cmbConnType.SelectedValue.ToString()))
             {
                 errorMessage = HeatResource.GetValue("MGN_FTP_PORT_ERR") + "\n" + errorMessage;
                 txtPort.Focus();
             }
-            else if (!int.TryParse(txtPort.Text.Trim(), out num))
+            else if (!string.IsNullOrWhiteSpace(Convert.ToString(cmbConnType.SelectedValue)) && !int.TryParse(txtPort.Text.Trim(), out num))
             {
                 errorMessage = HeatResource.GetValue("MGN_FTP_PORT_NUM_ERR") + "\n" + errorMessage;
                 txtPort.Focus();
@@ -199,9 +199,7 @@ namespace WelneLia
                     fConnector.password = txtPassword.Password.Trim();
                     if (!string.IsNullOrWhiteSpace(txtPort.Text))
                     {
-                        // Convert.ToInt16 throws OverflowException for ports above 32767. That
-                        // exception falls into the catch and is reported as a failed connection.
-                        fConnector.PortNo = Convert.ToInt16(txtPort.Text.Trim());
+                        fConnector.PortNo = Convert.ToInt32(txtPort.Text.Trim());
                         fConnector.UploadDirectory = txtDirectoryPath.Text.Trim();
                     }
                     else

@@ -49,6 +49,7 @@ namespace WelneLia
         {
             try
             {
+                string selectedFTP = cmbFTP.Text;
                 Helpers.RemoteFileListnerSetting Data = ConfigStngs.getConfig();
                 List<Helpers.KeyValuePair> cmbbinding = new List<Helpers.KeyValuePair>();
                 cmbbinding.Add(new Helpers.KeyValuePair() { Text = Helpers.HeatResource.GetValue("HEAT_SELECT"), Value = Helpers.HeatResource.GetValue("HEAT_SELECT") });
@@ -62,9 +63,11 @@ namespace WelneLia
                 cmbFTP.ItemsSource = cmbbinding;
                 cmbFTP.DisplayMemberPath = "Text";
                 cmbFTP.SelectedValuePath = "Value";
-                // popDis is never read. When this runs again after the FTP dialog closes, the
-                // selection resets to the placeholder.
+                // The first bind shows the placeholder. A rebind after the FTP dialog closes
+                // (popDis false) keeps the connection that was chosen, matched by name as in
+                // BindData.
                 cmbFTP.SelectedIndex = 0;
+                if (!popDis) cmbFTP.Text = selectedFTP;
             }
             catch (Exception ex)
             {
@@ -361,6 +364,7 @@ namespace WelneLia
             catch (Exception ex)
             {
                 Helpers.LogWriterHelper.WriteLog(Helpers.Logging.GetErrorLogPath(), ex);
+                CDBox.Show(Helpers.HeatResource.GetValue("HEAT_SAVE_ERR"), Helpers.HeatResource.GetValue("HEAT_ERROR"), CustomDialogue.CDMessageBoxButtons.OK, CustomDialogue.CDMessageBoxIcon.Error);
             }
         }
 
@@ -384,14 +388,14 @@ namespace WelneLia
         /// Windows explorer for Folder Browsing
         /// </summary>
         /// <param name="pathGiven"></param>
-        /// <returns>explorer of selected path</returns>
+        /// <returns>explorer of selected path, or pathGiven when the dialog is cancelled</returns>
         private string OpenFolderDialog(string pathGiven = null)
         {
-            string getPath = string.Empty;
+            string getPath = pathGiven ?? string.Empty;
             try
             {
                 WinForms.FolderBrowserDialog folder = new System.Windows.Forms.FolderBrowserDialog();
-                if (string.IsNullOrEmpty(pathGiven))
+                if (!string.IsNullOrEmpty(pathGiven))
                 {
                     folder.SelectedPath = pathGiven;
                 }
@@ -493,12 +497,12 @@ namespace WelneLia
 
         private void btnPath_Click(object sender, RoutedEventArgs e)
         {
-            txtPath.Text = OpenFolderDialog();
+            txtPath.Text = OpenFolderDialog(txtPath.Text);
         }
 
         private void btnDestBrow_Click(object sender, RoutedEventArgs e)
         {
-            txtDestPath.Text = OpenFolderDialog();
+            txtDestPath.Text = OpenFolderDialog(txtDestPath.Text);
         }
 
         private void btnSave_Click(object sender, RoutedEventArgs e)

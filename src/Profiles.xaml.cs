@@ -321,6 +321,10 @@ namespace WelneLia
             {
                 LogWriterHelper.WriteLog(Logging.GetErrorLogPath(), ex);
             }
+            finally
+            {
+                System.Windows.Input.Mouse.OverrideCursor = null;
+            }
         }
 
         /// <summary>

@@ -27,23 +27,39 @@ namespace WelneLia
             InitializeComponent();
             try
             {
-                var directoryEntry = new DirectoryEntry
+                // The tree has its own catch, so a directory that cannot be reached still lets
+                // the saved draft load below, and going back keeps its roots.
+                try
                 {
-                    Path = "LDAP://" + Settings.LDAPServer + "/" + Settings.LDAPDomain,
-                    Username = Settings.LDAPUserName,
-                    Password = Settings.LDAPPassword,
-                    AuthenticationType = AuthenticationTypes.Secure
-                };
-                var searcher = new DirectorySearcher(directoryEntry);
-                searcher.Filter = "(objectClass=*)";
-                // FindOne returns null when nothing matches, which would throw here and leave the
-                // tree empty; the catch only logs it.
-                var entry = searcher.FindOne().GetDirectoryEntry();
-                // Only the children of the first found entry become top-level tree items, each
-                // built recursively with its own child cap.
-                foreach (DirectoryEntry searchResult in entry.Children)
+                    using (var directoryEntry = new DirectoryEntry
+                    {
+                        Path = "LDAP://" + Settings.LDAPServer + "/" + Settings.LDAPDomain,
+                        Username = Settings.LDAPUserName,
+                        Password = Settings.LDAPPassword,
+                        AuthenticationType = AuthenticationTypes.Secure
+                    })
+                    using (var searcher = new DirectorySearcher(directoryEntry))
+                    {
+                        searcher.Filter = "(objectClass=*)";
+                        // FindOne returns null when nothing matches, which would throw here and
+                        // leave the tree empty; the catch only logs it.
+                        using (var entry = searcher.FindOne().GetDirectoryEntry())
+                        {
+                            // Only the children of the first found entry become top-level tree
+                            // items, each built recursively with its own child cap.
+                            foreach (DirectoryEntry searchResult in entry.Children)
+                            {
+                                using (searchResult)
+                                {
+                                    trvLdapNodes.Items.Add(GetChildNode(searchResult));
+                                }
+                            }
+                        }
+                    }
+                }
+                catch (Exception ex)
                 {
-                    trvLdapNodes.Items.Add(GetChildNode(searchResult));
+                    LogWriterHelper.WriteLog(Logging.GetErrorLogPath(), ex);
                 }
                 // The draft file is named after the setting, so "Corp" reads Config\LDAP\Corp.txt
                 // under the application folder.
@@ -103,17 +119,22 @@ namespace WelneLia
             node.Header = (string)entry.Properties["distinguishedName"].Value;
 
             nodeList.Add((node.Header).ToString());
-            // Read on every call; a missing setting converts to 0, which adds no children at all.
+            // Read on every call; a missing setting converts to 0, which adds no children, only
+            // the notice item.
             var childMaxNode = Convert.ToInt32(ConfigurationManager.AppSettings.Get("LDAPNodeMaxValue"));
             var XNode = 1;
             foreach (DirectoryEntry child in entry.Children)
             {
-                if (XNode <= childMaxNode)
+                using (child)
                 {
-                    node.Items.Add(GetChildNode(child));
-                    // With a maximum of 3, children 1 to 3 are added, then a notice item follows
-                    // and the rest are skipped.
-                    if (XNode == childMaxNode)
+                    // With a maximum of 3, children 1 to 3 are added; a fourth child brings the
+                    // notice item and the rest are skipped.
+                    if (XNode <= childMaxNode)
+                    {
+                        node.Items.Add(GetChildNode(child));
+                        XNode++;
+                    }
+                    else
                     {
                         TreeViewItem node1 = new TreeViewItem();
                         // The notice item's header also lands in the tree and can be selected like
@@ -122,7 +143,6 @@ namespace WelneLia
                         node.Items.Add(node1);
                         break;
                     }
-                    XNode++;
                 }
             }
             return node;
@@ -303,8 +323,8 @@ namespace WelneLia
         }
 
         /// <summary>
-        /// True until a navigation button is pressed; it decides whether closing the window asks
-        /// for confirmation.
+        /// True until a navigation button is pressed, and again after Next when its checks fail;
+        /// it decides whether closing the window asks for confirmation.
         /// </summary>
         private bool ShowProfilePage = true;
 
@@ -314,6 +334,8 @@ namespace WelneLia
             {
                 ShowProfilePage = false;
                 ValidateAndProceed();
+                // The window is still open only when the checks failed, so closing it asks again.
+                ShowProfilePage = true;
             }
             catch (Exception ex)
             {

@@ -14,7 +14,7 @@ namespace WelneLia.Helpers
         public string FTPUrl { get; set; }
         public string userName { get; set; }
         public string password { get; set; }
-        public short PortNo { get; set; }
+        public int PortNo { get; set; }
         public string UploadDirectory { get; set; }
 
         public string[] CheckFTPConnection()

@@ -35,7 +35,7 @@ namespace WelneLia.Tests
 
         static FileConnector Connector(string server, int port, string directory, string password = null)
         {
-            return new FileConnector { FTPUrl = server, PortNo = (short)port, UploadDirectory = directory, userName = Env("WELNELIA_TEST_USER"), password = password ?? Env("WELNELIA_TEST_PASSWORD") };
+            return new FileConnector { FTPUrl = server, PortNo = port, UploadDirectory = directory, userName = Env("WELNELIA_TEST_USER"), password = password ?? Env("WELNELIA_TEST_PASSWORD") };
         }
 
         [Fact]
