@@ -442,11 +442,8 @@ namespace WelneLia
                 //Write to respective ini file before going to next page
                 if (!WriteToConfigFile("Prev"))
                 {
-                    // The save failed and was reported, so this page stays open as it was.
+                    // The save failed and was reported; the finally block enables the buttons.
                     ShowProfilePage = true;
-                    btnOk.IsEnabled = true;
-                    btnPrev.IsEnabled = true;
-                    btnCancel.IsEnabled = true;
                     return;
                 }
 
@@ -461,7 +458,11 @@ namespace WelneLia
             }
             finally
             {
+                // As in btnOk_Click, this also runs after Close has been called.
                 Mouse.OverrideCursor = null;
+                btnOk.IsEnabled = true;
+                btnPrev.IsEnabled = true;
+                btnCancel.IsEnabled = true;
             }
         }
 
